@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+
+namespace Melvitia.CommService.Common.OperationThreads.Commeter
+{
+    /// <summary>
+    /// Ancestor for Commeter request data.
+    /// </summary>
+    [DataContract]
+    [KnownType(typeof(CommeterWriteRTCRequestData))]
+    [KnownType(typeof(CommeterReadConfRequestData))]
+    [KnownType(typeof(CommeterWriteConfRequestData))]
+    public class CommeterRequestData : OpRequestData
+    { }
+}

@@ -1,0 +1,28 @@
+using Melvitia.Types.Service.Communicator;
+
+namespace Melvitia.CommService.Common.OperationThreads.ULogger
+{
+    /// <summary>
+    /// slouží k popisu/komunikaci odpovědi na požadavek přečtení úseku paměti ULogger DigiSond
+    /// </summary>
+
+    #region class ULoggerReadEEPROMDigiSondResponseData
+
+    /// <summary>
+    /// Odpověď na čtení paměti z EEPROM pro DigiSond
+    /// </summary>
+    public class ULoggerReadEEPROMDigiSondResponseData : ULoggerServiceReadResponseData, IEEPROMDigiSondResponseData
+    {
+        #region IEEPROMDigiSondResponseData
+
+        public byte[] EEPROMDigiSondData
+        {
+            // Same array as the base Data field, not a copy, and null until Data is set.
+            get { return Data; }
+        }
+
+        #endregion
+    }
+    #endregion
+
+}
