@@ -149,7 +149,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
         }
         /// <summary>
         /// Should be called after sending of the request. 
-        /// Passes the expected receive data prefix and length from request to response.
+        /// Passes the expected receive data prefix and length and the spin-wait settings from request to response.
         /// </summary>
         /// <param name="request">Request that was sent</param>
         /// <param name="response">Corresponding response object</param>
@@ -167,8 +167,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
 
             FlashMonitorProtocolRequest castReq = request as FlashMonitorProtocolRequest;
 
-            (response as FlashMonitorProtocolResponse).ExpectedReceiveDataPrefix = castReq.ExpectedReceiveDataPrefix;
-            (response as FlashMonitorProtocolResponse).ExpectedReceiveDataLength = castReq.ExpectedReceiveDataLength;
+            (response as FlashMonitorProtocolResponse).SetFromRequest(castReq);
         }
     }
 }

@@ -48,8 +48,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
         }
 
         /// <summary>
-        /// Copies every receive setting from the request, including the spin-wait settings that
-        /// AfterSendHandler leaves out.
+        /// Copies every receive setting from the request, including the spin-wait settings.
         /// </summary>
         public void SetFromRequest(FlashMonitorProtocolRequest req)
         {

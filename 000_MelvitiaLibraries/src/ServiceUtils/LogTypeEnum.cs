@@ -1,0 +1,9 @@
+namespace Melvitia.ServiceUtils
+{
+    public enum LogTypeEnum
+    {
+        Info,
+        Debug,
+        Development,
+    }
+}
