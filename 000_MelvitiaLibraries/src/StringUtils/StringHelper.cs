@@ -26,5 +26,19 @@ namespace Melvitia.StringUtils
             text.AppendWithIndent(sb);
             return sb;
         }
+
+        /// <summary>
+        /// The data as hex, 16 bytes a line.
+        /// </summary>
+        public static string DataToNiceString(byte[] data)
+        {
+            var sb = new StringBuilder();
+            for (int i = 0; i < data.Length; i += 16)
+            {
+                sb.AppendLine(BitConverter.ToString(data, i, Math.Min(16, data.Length - i)));
+            }
+
+            return sb.ToString();
+        }
     }
 }

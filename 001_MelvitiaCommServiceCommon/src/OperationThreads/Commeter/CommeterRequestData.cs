@@ -9,6 +9,7 @@ namespace Melvitia.CommService.Common.OperationThreads.Commeter
     [KnownType(typeof(CommeterWriteRTCRequestData))]
     [KnownType(typeof(CommeterReadConfRequestData))]
     [KnownType(typeof(CommeterWriteConfRequestData))]
+    [KnownType(typeof(CommeterSetBaterryExchangeRequestData))]
     public class CommeterRequestData : OpRequestData
     { }
 }

@@ -23,6 +23,11 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
         /// <summary>
         /// Init modem
         /// </summary>
-        InitModem
+        InitModem,
+
+        BeltevoSetupMode_KeepAlive_Start,
+        BeltevoSetupMode_Cancel,
+        GasFreelyMode_KeepAlive_Start,
+        GasFreelyMode_Cancel
     }
 }

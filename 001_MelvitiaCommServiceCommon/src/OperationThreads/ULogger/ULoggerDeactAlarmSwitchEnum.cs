@@ -18,6 +18,10 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
         /// <summary>
         /// both of them
         /// </summary>
-        Both
+        Both,
+
+        Alarm1,
+        Alarm2,
+        Alarm3
     }
 }

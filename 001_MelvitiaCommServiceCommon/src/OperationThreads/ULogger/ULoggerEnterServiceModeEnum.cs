@@ -18,6 +18,10 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
         /// <summary>
         /// Enter in service mode tunel to GMS modem. Bootloader SCT and pass through unchanged data is used.
         /// </summary>
-        ModemTunel
+        ModemTunel,
+
+        ActualValues,
+        OperationStatus,
+        Refresh
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Text;
 using Melvitia.Utils.ConvertUtils;
@@ -48,6 +49,12 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
 
         [DataMember]
         public Byte SwApi { get; private set; }
+
+        /// <summary>
+        /// The device asks for a login before other commands.
+        /// </summary>
+        [DataMember]
+        public bool SecureCommRequested { get; private set; }
         #endregion
 
 
@@ -92,6 +99,17 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
 
             CustID = data[54];
             SwApi = data[55];
+        }
+
+        /// <summary>
+        /// Parses the first 56 bytes of a ping frame of 56 bytes or more; unknown6 (byte 3 of the
+        /// memory page that a 56-byte device is asked for) says whether the device asks for a login.
+        /// </summary>
+        public ULoggerPingResponseData(byte[] data, byte unknown6)
+            : this(data != null && data.Length > 56 ? data.Take(56).ToArray() : data)
+        {
+            this.data = data;
+            SecureCommRequested = unknown6 != 0;
         }
         #endregion
 

@@ -1,4 +1,4 @@
-using Melvitia.Types.Service.Communicator;
+using System.Runtime.Serialization;
 
 namespace Melvitia.CommService.Common.OperationThreads.ULogger
 {
@@ -11,6 +11,7 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
     /// <summary>
     /// Odpověď na čtení paměti z EEPROM pro DigiSond
     /// </summary>
+    [DataContract]
     public class ULoggerReadEEPROMDigiSondResponseData : ULoggerServiceReadResponseData, IEEPROMDigiSondResponseData
     {
         #region IEEPROMDigiSondResponseData

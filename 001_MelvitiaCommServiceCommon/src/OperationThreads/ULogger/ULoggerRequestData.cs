@@ -17,7 +17,9 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
     [KnownType(typeof(ULoggerServiceReadRequestData))]
     [KnownType(typeof(ULoggerEnterServiceModeRequestData))]
     [KnownType(typeof(ULoggerServiceWriteRequestData))]
-    public class ULoggerRequestData : OpRequestData
+    [KnownType(typeof(ULoggerLoginRequestData))]
+    [KnownType(typeof(ULoggerFlashEraseRequestData))]
+    public class ULoggerRequestData : OpRequestDataWithSecureCommCredentials
     {
     }
 }

@@ -18,6 +18,7 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
     [KnownType(typeof(ULoggerReadCurrentMeasuredDataResponseData))]
     [KnownType(typeof(ULoggerServiceReadResponseData))]
     [KnownType(typeof(ULoggerReadRawDataResponseData))]
+    [KnownType(typeof(ULoggerLoginResponseData))]
     public class ULoggerResponseData : OpResponseData
     {
     }

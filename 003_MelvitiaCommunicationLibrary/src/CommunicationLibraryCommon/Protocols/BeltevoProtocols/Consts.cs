@@ -62,6 +62,17 @@ namespace Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols
         }
     }
 
+    public static class AStateHelper
+    {
+        /// <summary>
+        /// The device state word, big-endian.
+        /// </summary>
+        public static ushort ByteArrayToAState(byte[] data, int offset)
+        {
+            return (ushort)(data[offset] << 8 | data[offset + 1]);
+        }
+    }
+
     public enum MultiloggerProtocolCmdGroupEnum
     {
         Std,

@@ -1,0 +1,1 @@
+global using ULoggerProtocol = Melvitia.CommunicationLibraryCommon.Protocols.BeltevoProtocols.ULoggerProtocol;
