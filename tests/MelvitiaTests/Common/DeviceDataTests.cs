@@ -67,6 +67,31 @@ namespace MelvitiaTests.Common
             Assert.Throws<ArgumentOutOfRangeException>(() => new ULoggerReadCurrentDevStatesResponseData(new byte[29]));
         }
 
+        /// <summary>
+        /// The 8-byte clock (flags, BCD seconds, minutes, hours, day, -, month, year) and the device
+        /// info of the configuration make the record info of the record file.
+        /// </summary>
+        [Fact]
+        public void ReadRtcAndMsx_BuildEntriesFromConfiguration()
+        {
+            var rtc = new ULoggerReadFromRtcResponseData(new byte[] { 0x01, 0x59, 0x47, 0x13, 0x25, 0, 0x12, 0x24 });
+            Assert.True(rtc.LowVoltageDetect);
+            Assert.Equal(new DateTime(2024, 12, 25, 13, 47, 59), rtc.DtDevice);
+            Assert.Throws<ArgumentOutOfRangeException>(() => new ULoggerReadFromRtcResponseData(new byte[7]));
+
+            var conf = new ULoggerReadConfResponseData(4, new byte[66048]) { ReadFromRtcResponseData = rtc };
+            byte[] deviceInfo = new byte[512];
+            deviceInfo[0] = 0x39; deviceInfo[1] = 0x30;
+            conf.JoinDeviceInfoData(deviceInfo);
+
+            var msx = MsxULoggerHelper.DataMemoryToMsxEntries(new ULoggerReadDataMemoryResponseData(new byte[] { 7 }, conf), "/records", 12345, new DateTime(2024, 1, 2, 3, 4, 5), ProgramID.CommService, "n");
+
+            Assert.Equal("/records/12345_20240102_030405.msx", msx.FileName);
+            Assert.Same(deviceInfo, msx.DevInfoBlock.Data);
+            Assert.Equal(12345, BitConverter.ToInt16(msx.RecInfoBlock.Data, 0));
+            Assert.Equal(rtc.DtCommService, DateTime.FromBinary(BitConverter.ToInt64(msx.RecInfoBlock.Data, 2)));
+        }
+
         [Fact]
         public void Verify_RefusesPinOver9999AndPageCountOutside1To16()
         {
