@@ -14,6 +14,8 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
 
         private ULoggerFlashEraseRequestData RequestData => requestData as ULoggerFlashEraseRequestData;
 
+        protected override Type GetOpRequestDataType() { return typeof(ULoggerFlashEraseRequestData); }
+
         protected override void Body()
         {
             uint startSecAddress = 0;

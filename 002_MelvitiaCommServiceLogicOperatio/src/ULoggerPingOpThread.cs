@@ -111,6 +111,10 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
             {
                 responseData = tmpPingResponseData;
                 logUser = tmpLoggedInUser ?? 255;
+                if (serialNumberEqualityCheckRequested && responseData.SerialNumber != serialNumberForEqualityCheck)
+                {
+                    throw DevCommException.Create($"Expected device SN: {serialNumberForEqualityCheck}, detected device SN: {responseData.SerialNumber}", DevCommErrorEnum.WrongU0056MBMasterLogger);
+                }
                 return false;
             }
             else

@@ -1,0 +1,1 @@
+global using ULoggerProtocol = Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.ULoggerProtocol;
