@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DeviceStandIn;
 using Melvitia.CommunicationLibrary.Configurations;
 using Melvitia.CommunicationLibrary.PhysicalLayer;
 using Melvitia.CommunicationLibrary.Protocols;
@@ -95,7 +96,7 @@ namespace MelvitiaTests
         {
             using (var peer = new TcpPeer(bytes =>
             {
-                var request = Beltevo.TryParse(bytes);
+                var request = StandInListener.TakeRequest(bytes);
                 return request == null ? null : Beltevo.Frame(6, request.PacketNumber, 0, new byte[4], new[] { errorCode });
             }))
             using (var comm = Links.OpenTcp(peer.Port))
@@ -125,7 +126,7 @@ namespace MelvitiaTests
         [Fact]
         public void SilentDevice_EndsInFrameDetectTimeout()
         {
-            using (var peer = new TcpPeer(bytes => Beltevo.TryParse(bytes) == null ? null : new byte[0]))
+            using (var peer = new TcpPeer(bytes => StandInListener.TakeRequest(bytes) == null ? null : new byte[0]))
             using (var comm = Links.OpenTcp(peer.Port))
             {
                 var ex = Assert.Throws<DevCommException>(() => new ULoggerProtocol(comm, Config()).Send(ReadRequest(), ReadResponse()));

@@ -4,10 +4,10 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using DeviceStandIn;
 using Melvitia.CommunicationLibrary.Configurations;
 using Melvitia.CommunicationLibrary.DeviceIdentification;
 using Melvitia.CommunicationLibrary.PhysicalLayer;
-using Melvitia.CommunicationLibrary.Protocols;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols;
 using Melvitia.UsbHid;
 using Melvitia.Utils.CalcUtils;
@@ -69,53 +69,8 @@ namespace MelvitiaTests
         public void Dispose() => listener.Stop();
     }
 
-    public sealed class UdpPeer : IDisposable
-    {
-        private readonly UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-
-        public UdpPeer(Func<List<byte>, byte[]> handler)
-        {
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var from = new IPEndPoint(IPAddress.Any, 0);
-                        byte[] reply = handler(udp.Receive(ref from).ToList());
-                        udp.Send(reply, reply.Length, from);
-                    }
-                }
-                catch (Exception)
-                {
-                    // Closed.
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public int Port => ((IPEndPoint)udp.Client.LocalEndPoint).Port;
-
-        public void Dispose() => udp.Close();
-    }
-
     public static class Beltevo
     {
-        /// <summary>
-        /// The request in the bytes, parsed by the project's packet builder, or null while incomplete.
-        /// </summary>
-        public static BeltevoProtocolWithPNPacket TryParse(List<byte> bytes)
-        {
-            if (bytes.Count < 12)
-            {
-                return null;
-            }
-
-            var builder = new BeltevoProtocolsWithPNPacketBuilder();
-            var packet = new BeltevoProtocolWithPNPacket { CobsEncodedRawPacket = bytes.ToArray() };
-            packet.ExpectedPacketLength = 11 + builder.GetDataLength(packet.CobsEncodedRawPacket);
-            return builder.ParsePacket(packet) == PacketBuilderResultEnum.Ok ? packet : null;
-        }
-
         /// <summary>
         /// A reply frame: raw header, data and CRC, COBS encoded behind the frame detect.
         /// </summary>
@@ -139,7 +94,7 @@ namespace MelvitiaTests
         {
             return bytes =>
             {
-                var request = TryParse(bytes);
+                var request = StandInListener.TakeRequest(bytes);
                 return request == null ? null
                     : Frame(sender, request.PacketNumber, request.CommandCode, request.SubAddress, replyData(request), crcDelta);
             };
