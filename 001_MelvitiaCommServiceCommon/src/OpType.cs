@@ -33,6 +33,7 @@ namespace Melvitia.CommService.Common
         ServiceRead,
         ServiceWrite,
         UpgradeFW,
-        ReadRawData
+        ReadRawData,
+        Login
     }
 }

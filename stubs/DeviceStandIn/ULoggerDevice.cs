@@ -19,8 +19,8 @@ namespace DeviceStandIn
     ///   the device info at 0x8E1B0000 (ULoggerReadConfigurationOpThread);
     /// - the RTC is the first 8 bytes of the page at 0x82000000, and byte 3 of the page at
     ///   0x82008000 is 1 when the device asks for a login;
-    /// - its error bytes: 0xBC wrong login, 0x81 unknown command, 0x83 wrong address or data,
-    ///   0x84 login needed first (none is 0x8A or 0x82, which the protocol repeats).
+    /// - its error bytes: 0xBC wrong login, 0x81 unknown command, 0x83 wrong address or data (none
+    ///   is 0x8A or 0x82, which the protocol repeats).
     /// Replies are framed as the packet builder of 003 frames them (its BuildPacket takes only the
     /// PC's requests): sender 6, the request's packet number, CRC16, COBS.
     /// </summary>
@@ -35,13 +35,12 @@ namespace DeviceStandIn
         private const int PageSize = 256;
         private const byte ReplySender = 6;
         private const byte OkCmdCode = 0x10;
-        private const byte WrongLogin = 0xBC, UnknownCommand = 0x81, WrongInput = 0x83, LoginNeeded = 0x84;
+        private const byte WrongLogin = 0xBC, UnknownCommand = 0x81, WrongInput = 0x83;
 
         private readonly object sync = new object();
         private readonly byte[] flash = new byte[FlashLength];
         private readonly byte[] nb = new byte[8];
         private readonly Random random = new Random();
-        private bool loggedIn;
 
         /// <summary>
         /// username and password null: the device asks for no login.
@@ -111,7 +110,6 @@ namespace DeviceStandIn
             {
                 case 1:
                     random.NextBytes(nb);
-                    loggedIn = false;
                     data = PingFrame();
                     return 0;
                 case 19:
@@ -121,18 +119,8 @@ namespace DeviceStandIn
                     if (Password == null) { return UnknownCommand; }
                     if (d.Length != 24) { return WrongInput; }
                     if (!d.SequenceEqual(LoginCode())) { return WrongLogin; }
-                    loggedIn = true;
                     data = new byte[] { 1 };
                     return 0;
-            }
-
-            if (Password != null && !loggedIn)
-            {
-                return LoginNeeded;
-            }
-
-            switch (request.CommandCode)
-            {
                 case 4:
                     if (d.Length != 9 || d[8] < 1 || d[8] > 3 || Enumerable.Range(0, 8).Any(i => (d[i] ^ 0xA3) != nb[i])) { return WrongInput; }
                     ServiceMode = d[8];

@@ -23,6 +23,14 @@ namespace Melvitia.CommunicationLibraryCommon.ExternalLibrary
         private NetworkStream stream;
         private uint readTimeout;
 
+        /// <summary>
+        /// The serial numbers of the adapters that are plugged: those configured whose stand-in answers.
+        /// </summary>
+        public static string[] GetDeviceSerialNumbers()
+        {
+            return StandInAddressBook.Answering(StandInAddressBook.FtdiVariable).ToArray();
+        }
+
         public bool IsOpen
         {
             get { return client != null; }

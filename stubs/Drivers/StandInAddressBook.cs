@@ -1,5 +1,6 @@
 // Stand-in support: where the driver stand-ins find the device stand-in of a serial number.
 using System;
+using System.Collections.Generic;
 using System.Net.Sockets;
 
 namespace Melvitia.CommunicationLibraryCommon.ExternalLibrary
@@ -29,6 +30,33 @@ namespace Melvitia.CommunicationLibraryCommon.ExternalLibrary
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// The keys of the configured devices whose stand-in answers: the device list of a driver
+        /// stand-in.
+        /// </summary>
+        public static List<string> Answering(string variable)
+        {
+            var keys = new List<string>();
+            foreach (string entry in (Environment.GetEnvironmentVariable(variable) ?? "").Split(';'))
+            {
+                int eq = entry.LastIndexOf('=');
+                try
+                {
+                    if (eq > 0)
+                    {
+                        Connect(entry.Substring(eq + 1).Trim(), 500).Close();
+                        keys.Add(entry.Substring(0, eq).Trim());
+                    }
+                }
+                catch (Exception)
+                {
+                    // Not plugged: its stand-in does not answer.
+                }
+            }
+
+            return keys;
         }
 
         /// <summary>

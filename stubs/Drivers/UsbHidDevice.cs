@@ -2,6 +2,7 @@
 // over TCP to the device stand-in that MELVITIA_USBHID_DEVICES names for vendor id, product id and
 // serial number, and hands received bytes on as HID input reports.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
@@ -27,7 +28,29 @@ namespace UsbHid
 
         public UsbHidDevice(int vendorId, int productId, string serialNumber)
         {
+            VendorId = vendorId;
+            ProductId = productId;
+            SerialNumber = serialNumber;
             key = string.Format("{0:X4}:{1:X4}:{2}", vendorId, productId, serialNumber);
+        }
+
+        public int VendorId { get; private set; }
+        public int ProductId { get; private set; }
+        public string SerialNumber { get; private set; }
+
+        /// <summary>
+        /// The devices that are plugged: those configured whose stand-in answers.
+        /// </summary>
+        public static List<UsbHidDevice> FindDevices()
+        {
+            var devices = new List<UsbHidDevice>();
+            foreach (string found in StandInAddressBook.Answering(StandInAddressBook.UsbHidVariable))
+            {
+                string[] parts = found.Split(new[] { ':' }, 3);
+                devices.Add(new UsbHidDevice(Convert.ToInt32(parts[0], 16), Convert.ToInt32(parts[1], 16), parts[2]));
+            }
+
+            return devices;
         }
 
         public void Connect()

@@ -18,6 +18,7 @@ namespace MelvitiaTests.Logic
     /// Each op thread run as the op table runs it (Start, then Join) on a CmdsTable, against the
     /// ULogger stand-in on 127.0.0.1.
     /// </summary>
+    [Collection("DriverStandIns")]
     public sealed class ULoggerOpThreadTests : IDisposable
     {
         private const int SerialNumber = 12345678;
