@@ -17,9 +17,11 @@ namespace Melvitia.CommService
         {
             var settings = ServiceSettings.Load(ConfigurationManager.AppSettings);
             using (var service = new CommServiceWcf(settings))
+            using (var detector = new DetectorService(settings))
             {
                 ServiceHost host = OpenHost(service, typeof(ICommServiceWcf), settings.CommServiceAddress);
-                Console.WriteLine($"{Consts.COMM_SVC_DISPLAY_NAME}: ICommServiceWcf on {settings.CommServiceAddress}");
+                ServiceHost detectorHost = OpenHost(detector, typeof(IDetectorService), settings.DetectorServiceAddress);
+                Console.WriteLine($"{Consts.COMM_SVC_DISPLAY_NAME}: ICommServiceWcf on {settings.CommServiceAddress}, IDetectorService on {settings.DetectorServiceAddress}");
 
                 var stop = new ManualResetEvent(false);
                 Console.CancelKeyPress += (sender, e) =>
@@ -28,6 +30,7 @@ namespace Melvitia.CommService
                     stop.Set();
                 };
                 stop.WaitOne();
+                detectorHost.Close();
                 host.Close();
             }
 

@@ -14,7 +14,8 @@ namespace DeviceStandIn
     /// <summary>
     /// Listens on TCP and UDP on the same port of 127.0.0.1 (port 0: a free one) and hands each
     /// request to the device. A UDP reply goes in datagrams of at most 512 bytes, the read buffer
-    /// of the UDP link.
+    /// of the UDP link. With a search end point it also answers the Ethernet search datagram, which
+    /// arrives there (a broadcast address, shared by every module), from its own UDP port.
     /// </summary>
     public sealed class StandInListener : IDisposable
     {
@@ -22,8 +23,9 @@ namespace DeviceStandIn
         private readonly ULoggerDevice device;
         private readonly TcpListener tcp;
         private readonly UdpClient udp;
+        private UdpClient search;
 
-        public StandInListener(ULoggerDevice device, int port)
+        public StandInListener(ULoggerDevice device, int port, IPEndPoint searchEndPoint = null)
         {
             this.device = device;
             tcp = new TcpListener(IPAddress.Loopback, port);
@@ -32,6 +34,13 @@ namespace DeviceStandIn
             udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, Port));
             new Thread(AcceptTcp) { IsBackground = true }.Start();
             new Thread(ServeUdp) { IsBackground = true }.Start();
+            if (searchEndPoint != null)
+            {
+                search = new UdpClient { ExclusiveAddressUse = false };
+                search.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+                search.Client.Bind(searchEndPoint);
+                new Thread(AnswerSearch) { IsBackground = true }.Start();
+            }
         }
 
         public int Port { get; private set; }
@@ -140,10 +149,31 @@ namespace DeviceStandIn
             }
         }
 
+        private void AnswerSearch()
+        {
+            try
+            {
+                while (true)
+                {
+                    var from = new IPEndPoint(IPAddress.Any, 0);
+                    if (search.Receive(ref from).SequenceEqual(new byte[] { 0x4E }))
+                    {
+                        byte[] answer = device.SearchAnswer();
+                        udp.Send(answer, answer.Length, from);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // Closed.
+            }
+        }
+
         public void Dispose()
         {
             tcp.Stop();
             udp.Close();
+            search?.Close();
         }
     }
 }

@@ -21,6 +21,8 @@ namespace DeviceStandIn
     ///   0x82008000 is 1 when the device asks for a login;
     /// - its error bytes: 0xBC wrong login, 0x81 unknown command, 0x83 wrong address or data (none
     ///   is 0x8A or 0x82, which the protocol repeats).
+    /// - as an XPort module it answers the Ethernet search datagram {0x4E} with 0x4E and its serial
+    ///   number in BCD (the service's DetectorService sends and reads the same).
     /// Replies are framed as the packet builder of 003 frames them (its BuildPacket takes only the
     /// PC's requests): sender 6, the request's packet number, CRC16, COBS.
     /// </summary>
@@ -167,10 +169,7 @@ namespace DeviceStandIn
         {
             byte[] data = new byte[56];
             data[1] = 1;
-            for (int i = 0, sn = SerialNumber; i < 4; i++, sn /= 100)
-            {
-                data[5 - i] = Bcd(sn % 100);
-            }
+            BcdSerialNumber().CopyTo(data, 2);
             Encoding.ASCII.GetBytes("ULogger stand-in").CopyTo(data, 6);
             nb.CopyTo(data, 38);
             data[46] = 1;
@@ -178,6 +177,24 @@ namespace DeviceStandIn
             data[53] = SetupAct;
             data[55] = 1;
             return data;
+        }
+
+        /// <summary>
+        /// The answer to the Ethernet search datagram.
+        /// </summary>
+        public byte[] SearchAnswer()
+        {
+            return new byte[] { 0x4E }.Concat(BcdSerialNumber()).ToArray();
+        }
+
+        private byte[] BcdSerialNumber()
+        {
+            byte[] bcd = new byte[4];
+            for (int i = 0, sn = SerialNumber; i < 4; i++, sn /= 100)
+            {
+                bcd[3 - i] = Bcd(sn % 100);
+            }
+            return bcd;
         }
 
         private byte[] ReadMemory(uint address, int length)

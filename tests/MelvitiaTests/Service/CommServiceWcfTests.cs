@@ -39,11 +39,22 @@ namespace MelvitiaTests.Service
             listener = new StandInListener(device, 0);
             dev = new DeviceIdent { DevType = DevType.uLogger, SerialNumber = 12345678, ConnIdent = new ConnectionIdentTCPIP { Address = "127.0.0.1", Port = listener.Port } };
             string address = $"net.tcp://127.0.0.1:{FreePort()}/MeasDevsDataLogsCommSvc";
-            service = new CommServiceWcf(ServiceSettings.Load(new NameValueCollection { { "CommServiceAddress", address }, { "BeltevoProtocol.TimeoutFrameDetect", "300" } }));
+            service = new CommServiceWcf(Settings(address, null, 0));
             host = Program.OpenHost(service, typeof(ICommServiceWcf), address);
             factory = new ChannelFactory<ICommServiceWcf>(Program.CreateBinding(), address);
             client = factory.CreateChannel();
         }
+
+        /// <summary>
+        /// The settings as App.config gives them, with these addresses and search port.
+        /// </summary>
+        internal static ServiceSettings Settings(string commServiceAddress, string detectorServiceAddress, int searchPort) =>
+            ServiceSettings.Load(new NameValueCollection
+            {
+                { "CommServiceAddress", commServiceAddress }, { "DetectorServiceAddress", detectorServiceAddress }, { "UsbWatchIntervalMs", "200" },
+                { "EthernetSearchAddress", "127.255.255.255" }, { "EthernetSearchPort", searchPort.ToString() }, { "EthernetSearchTimeMs", "500" },
+                { "BeltevoProtocol.TimeoutFrameDetect", "300" },
+            });
 
         internal static int FreePort()
         {
