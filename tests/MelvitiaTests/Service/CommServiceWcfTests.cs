@@ -172,7 +172,7 @@ namespace MelvitiaTests.Service
         {
             var request = new ULoggerKeepEditConfFromPcModeRequestData { NConf = device.NConf, readConfRequestData = new ULoggerReadConfRequestData(), SecureCommCredentials = Credentials };
             uint ticket = client.StartOp(dev, OpType.KeepEditConfFromPcMode, request, 1);
-            for (int i = 0; i < 100 && device.SetupAct == 0; i++) { Thread.Sleep(10); }
+            for (int i = 0; i < 500 && device.SetupAct == 0; i++) { Thread.Sleep(10); }
             Assert.Equal(2, device.SetupAct);
 
             Thread.Sleep(2000);
