@@ -16,16 +16,30 @@ namespace Melvitia.CommunicationLibraryCommon.ExternalLibrary
         public const string UsbHidVariable = "MELVITIA_USBHID_DEVICES";
 
         /// <summary>
-        /// The host and port configured for the key, or null.
+        /// The entries of the variable as (key, "host:port").
         /// </summary>
-        public static string Find(string variable, string key)
+        private static IEnumerable<(string Key, string Address)> Entries(string variable)
         {
             foreach (string entry in (Environment.GetEnvironmentVariable(variable) ?? "").Split(';'))
             {
                 int eq = entry.LastIndexOf('=');
-                if (eq > 0 && string.Equals(entry.Substring(0, eq).Trim(), key, StringComparison.OrdinalIgnoreCase))
+                if (eq > 0)
                 {
-                    return entry.Substring(eq + 1).Trim();
+                    yield return (entry.Substring(0, eq).Trim(), entry.Substring(eq + 1).Trim());
+                }
+            }
+        }
+
+        /// <summary>
+        /// The host and port configured for the key, or null.
+        /// </summary>
+        public static string Find(string variable, string key)
+        {
+            foreach (var entry in Entries(variable))
+            {
+                if (string.Equals(entry.Key, key, StringComparison.OrdinalIgnoreCase))
+                {
+                    return entry.Address;
                 }
             }
 
@@ -39,16 +53,12 @@ namespace Melvitia.CommunicationLibraryCommon.ExternalLibrary
         public static List<string> Answering(string variable)
         {
             var keys = new List<string>();
-            foreach (string entry in (Environment.GetEnvironmentVariable(variable) ?? "").Split(';'))
+            foreach (var entry in Entries(variable))
             {
-                int eq = entry.LastIndexOf('=');
                 try
                 {
-                    if (eq > 0)
-                    {
-                        Connect(entry.Substring(eq + 1).Trim(), 500).Close();
-                        keys.Add(entry.Substring(0, eq).Trim());
-                    }
+                    Connect(entry.Address, 500).Close();
+                    keys.Add(entry.Key);
                 }
                 catch (Exception)
                 {
