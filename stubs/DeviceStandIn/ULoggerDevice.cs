@@ -79,7 +79,9 @@ namespace DeviceStandIn
         {
             lock (sync)
             {
-                return flash.Skip((int)(address - FlashAddress)).Take(length).ToArray();
+                byte[] data = new byte[length];
+                Array.Copy(flash, address - FlashAddress, data, 0, length);
+                return data;
             }
         }
 
