@@ -43,7 +43,7 @@ namespace Melvitia.CommService.Common
 
         public override string ToString()
         {
-            return string.Format("{0}: StartCommSNCheckSkipRequested = {1}", GetType().Name, StartCommSNCheckSkipRequested);
+            return string.Format("{0}: StartCommSNCheckSkipRequested = {1}{2}", GetType().Name, StartCommSNCheckSkipRequested, System.Environment.NewLine);
         }
     }
 

@@ -51,6 +51,26 @@ namespace MelvitiaTests.Common
             Assert.Throws<ArgumentOutOfRangeException>(() => new ULoggerPingResponseData(Frames.Ping(55), 0));
         }
 
+        /// <summary>
+        /// Device time at 10, alarm bits at 14 and 15, then 8 channel blocks of actual, minimum
+        /// and maximum from 16, big-endian 4-byte floats each.
+        /// </summary>
+        [Fact]
+        public void CurrentMeasuredData_DecodesEightChannels()
+        {
+            byte[] data = new byte[116];
+            new byte[] { 0x00, 0x00, 0x0E, 0x10 }.CopyTo(data, 10);
+            data[15] = 0x80;
+            for (int i = 0; i < 8; i++) BitConverter.GetBytes(i + 0.5f).Reverse().ToArray().CopyTo(data, 16 + i * 12);
+
+            var decoded = new ULoggerCurrentMeasuredDataDecoded(new ULoggerReadCurrentMeasuredDataResponseData(data, true), DateTime.Now);
+
+            Assert.Equal(Enumerable.Range(0, 8).Select(i => i + 0.5f), decoded.Channels.Select(c => c.Actual.Value));
+            Assert.Equal(new DateTime(2000, 1, 1, 1, 0, 0), decoded.Channels[0].ValueTime);
+            Assert.True(decoded.GetChannelByNumber(8).IsAlarm);
+            Assert.False(decoded.GetChannelByNumber(7).IsAlarm);
+        }
+
         [Fact]
         public void CurrentDevStates_DecodesStateAndCapsMemoryOccupancy()
         {
@@ -153,11 +173,14 @@ namespace MelvitiaTests.Common
         public void Ping_DecodesFrameOf18Bytes()
         {
             byte[] data = Frames.Ping().Take(18).ToArray();
-            data[16] = 3; data[17] = 77;
+            for (int i = 0; i < 8; i++) data[6 + i] = (byte)(0xC1 + i);
+            data[14] = 0x12; data[15] = 0x09; data[16] = 3; data[17] = 77;
 
             var ping = new SgxSensorPingResponseData(data);
 
             Assert.Equal(12345678, ping.SerialNumber);
+            Assert.Equal(Enumerable.Range(0xC1, 8).Select(i => (byte)i), ping.NB);
+            Assert.Equal(new byte[] { 0x12, 0x09 }, ping.FW);
             Assert.Equal(3, ping.NConf);
             Assert.Equal(77, ping.BattP);
             Assert.Throws<ArgumentOutOfRangeException>(() => new SgxSensorPingResponseData(new byte[17]));

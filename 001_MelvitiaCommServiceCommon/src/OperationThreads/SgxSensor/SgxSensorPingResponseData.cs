@@ -67,7 +67,7 @@ namespace Melvitia.CommService.Common.OperationThreads.SgxSensor
             }
 
             // The ping reply must be exactly 18 bytes: Scom 0, Kind 1, BCD serial from 2, NB
-            // 8..15, FW 14..15, NConf 16, BattP 17.
+            // 6..13, FW 14..15, NConf 16, BattP 17.
             if (18 != data.Length)
             {
                 throw new ArgumentOutOfRangeException();
@@ -79,8 +79,7 @@ namespace Melvitia.CommService.Common.OperationThreads.SgxSensor
             this.Kind = data[1];
             this.SerialNumber = Melvitia.Utils.ConvertUtils.Numerics.BcdSnToInt(data, 2);
             this.NB = new byte[8];
-            // NB is copied from 8..15, which overlaps the FW bytes at 14..15.
-            Array.Copy(data, 8, this.NB, 0, 8);
+            Array.Copy(data, 6, this.NB, 0, 8);
             this.FW = new byte[2];
             Array.Copy(data, 14, this.FW, 0,2);
             this.NConf = data[16];

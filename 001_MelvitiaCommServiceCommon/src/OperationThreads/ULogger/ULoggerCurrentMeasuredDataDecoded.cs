@@ -23,9 +23,7 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
         public ULoggerCurrentMeasuredDataDecoded()
             : base()
         {
-            // Thirteen channel slots are created, but only the first ULOGGER_MAX_CHANNELS (8) are
-            // filled by ComputeValues; the rest keep their defaults.
-            for (int i = 1; i <= 13; i++)
+            for (int i = 1; i <= ULOGGER_MAX_CHANNELS; i++)
             {
                 this.Channels.Add(new ULoggerChannelCurrentMeasuredDataDecoded(i));
             }
