@@ -61,8 +61,11 @@ namespace Melvitia.CommService.Common.OperationThreads.Commeter
             // The base checks run before this class's own fields are looked at.
             base.Verify();
 
+            if (ConfData == null)
+                throw new ArgumentNullException("ConfData");
+
             // ConfData must be exactly 256 bytes, matching the buffer size of the
-            // read-configuration response. A null ConfData throws NullReferenceException here.
+            // read-configuration response.
             if (ConfData.Length != 256)
                 throw new ArgumentOutOfRangeException("Invalid length of Data property");
 

@@ -2,10 +2,7 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
 {
     using System.Runtime.Serialization;
 
-    /// <summary>
-    /// This type has no DataContract attribute, unlike its siblings, so the DataMember marks here
-    /// may be ignored when it is serialized.
-    /// </summary>
+    [DataContract]
     public class MultiloggerSetSupplyRegistersRequestData : MultiloggerRequestData
     {
         /// <summary>

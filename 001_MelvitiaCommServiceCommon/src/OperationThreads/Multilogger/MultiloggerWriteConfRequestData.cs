@@ -39,13 +39,17 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
 
 
         /// <summary>
-        /// ConfData and PagesMask must be set first, because a null value fails on the length
-        /// check.
+        /// PagesMask must be set first, because a null value fails on the length check.
         /// </summary>
         public override void Verify()
         {
             base.Verify();
 
+
+            if (ConfData == null)
+            {
+                throw new ArgumentNullException("ConfData");
+            }
 
             // The configuration image must be exactly 64 KiB (65536 bytes).
             if (ConfData.Length != 65536)

@@ -61,9 +61,12 @@ namespace Melvitia.CommService.Common.OperationThreads.RSLogger
         /// <exception cref="System.ArgumentException"/>
         public override void Verify()
         {
-            // Verify needs a non-null ConfData: a null one fails with NullReferenceException on
-            // the length check, not with an argument exception.
             base.Verify();
+
+            if (ConfData == null)
+            {
+                throw new System.ArgumentNullException("ConfData");
+            }
 
             // The configuration block must be exactly 512 bytes, so 511 or 513 bytes both throw.
             if (ConfData.Length != 512)

@@ -61,9 +61,7 @@ namespace Melvitia.CommService.Common.OperationThreads.RSLogger
 
             // Day 0 through 31 is allowed, so 0 is accepted too.
             if (StartDelayDayOfMonth > 31) throw new ArgumentOutOfRangeException("StartDelayDayOfMonth");
-            // The hour limit is 59, the same as the minute limit, so values such as 30 pass even
-            // though they are above 23.
-            if (StartDelayHour > 59) throw new ArgumentOutOfRangeException("StartDelayHour");
+            if (StartDelayHour > 23) throw new ArgumentOutOfRangeException("StartDelayHour");
             if (StartDelayMinute > 59) throw new ArgumentOutOfRangeException("StartDelayMinute");
         }
 

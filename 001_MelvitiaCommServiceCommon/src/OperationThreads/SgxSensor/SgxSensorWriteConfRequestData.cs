@@ -29,8 +29,12 @@ namespace Melvitia.CommService.Common.OperationThreads.SgxSensor
         {
             base.Verify();
 
-            // Must match the 512-byte read length; a null ConfData fails here with a
-            // NullReferenceException.
+            if (this.ConfData == null)
+            {
+                throw new ArgumentNullException("ConfData");
+            }
+
+            // Must match the 512-byte read length.
             if (this.ConfData.Length != 512)
             {
                 throw new ArgumentOutOfRangeException("Invalid length of Data property");

@@ -35,8 +35,12 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
         {
             base.Verify();
 
-            // ConfData must be exactly 66048 bytes; a null ConfData fails here with a
-            // NullReferenceException rather than an argument error.
+            if (this.ConfData == null)
+            {
+                throw new ArgumentNullException("ConfData");
+            }
+
+            // ConfData must be exactly 66048 bytes.
             if (this.ConfData.Length != 66048)
             {
                 throw new ArgumentOutOfRangeException("Invalid length of ConfData.");
