@@ -182,13 +182,19 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
             byte[] hesloArray;
             if (credentials.PasswordType == SecureCommCredentials.PasswordTypeEnum.CleartextPassword)
             {
-                hesloArray = new SHA1CryptoServiceProvider().ComputeHash(Encoding.Default.GetBytes(credentials.Password ?? ""));
+                using (var sha1 = new SHA1CryptoServiceProvider())
+                {
+                    hesloArray = sha1.ComputeHash(Encoding.Default.GetBytes(credentials.Password ?? ""));
+                }
             }
             else
             {
                 if (credentials.Sha1Pass == null || (credentials.Sha1Pass != null && credentials.Sha1Pass.Length < 8))
                 {
-                    hesloArray = new SHA1CryptoServiceProvider().ComputeHash(Encoding.Default.GetBytes(""));
+                    using (var sha1 = new SHA1CryptoServiceProvider())
+                    {
+                        hesloArray = sha1.ComputeHash(Encoding.Default.GetBytes(""));
+                    }
                 }
                 else
                 {
