@@ -84,7 +84,16 @@ namespace Melvitia.CommunicationLibraryCommon.ExternalLibrary
                 throw new TimeoutException("No device stand-in answers at " + address);
             }
 
-            client.EndConnect(result);
+            try
+            {
+                client.EndConnect(result);
+            }
+            catch
+            {
+                client.Close();
+                throw;
+            }
+
             client.NoDelay = true;
             return client;
         }

@@ -63,6 +63,11 @@ namespace Melvitia.CommunicationLibrary.PhysicalLayer
                 // InternalOpen fails and Open may retry.
                 tcp.EndConnect(result);
             }
+            catch
+            {
+                tcp.Close();
+                throw;
+            }
             finally
             {
                 wH.Close();

@@ -40,7 +40,15 @@ namespace Melvitia.CommunicationLibrary.PhysicalLayer
             ConnectionIdentUDP connInd = (ConnectionIdentUDP)currentConnIdent;
             // Connect only fixes the default remote endpoint so Send needs no address; no packet
             // is exchanged, so a wrong address does not fail here.
-            udp.Connect(connInd.Address, connInd.Port);
+            try
+            {
+                udp.Connect(connInd.Address, connInd.Port);
+            }
+            catch
+            {
+                udp.Close();
+                throw;
+            }
 
             this.isOpen = true;        
         }

@@ -78,7 +78,15 @@ namespace Melvitia.CommunicationLibrary.PhysicalLayer
             usbHidDevice = new UsbHidDevice((int)ConnIdentUsbHID.VendorIdInt, (int)ConnIdentUsbHID.ProductIdInt, ConnIdentUsbHID.SerialNumber);
             usbHidDevice.DataReceived += new UsbHidDevice.DataReceivedDelegate(usbHidDevice_DataReceived);
 
-            usbHidDevice.Connect();
+            try
+            {
+                usbHidDevice.Connect();
+            }
+            catch
+            {
+                usbHidDevice.Dispose();
+                throw;
+            }
 
             isOpen = true;
         }

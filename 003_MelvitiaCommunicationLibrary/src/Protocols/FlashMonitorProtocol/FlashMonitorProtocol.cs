@@ -143,7 +143,8 @@ namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
                 // ExpectedReceiveDataLength bytes.
                 for (int i = j; i < protocolResponse.ExpectedReceiveDataLength; i++)
                 {
-                    protocolResponse.Packet.RawPacket[i] = ReadByte(mem, (Configuration as FlashMonitorProtocolConfiguration).ChartToCharTimeout, DevCommErrorEnum.CantReadPacket);
+                    // With an empty prefix the first byte is read here, so it gets the first-char timeout.
+                    protocolResponse.Packet.RawPacket[i] = ReadByte(mem, (i == 0) ? (Configuration as FlashMonitorProtocolConfiguration).FirstCharToCharTimeout : (Configuration as FlashMonitorProtocolConfiguration).ChartToCharTimeout, DevCommErrorEnum.CantReadPacket);
                 }
             }
         }

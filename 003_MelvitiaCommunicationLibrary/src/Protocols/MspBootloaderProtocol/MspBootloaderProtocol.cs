@@ -118,7 +118,8 @@ namespace Melvitia.CommunicationLibrary.Protocols.MspBootloaderProtocol
                 // exactly once.
                 for (int i = j; i < protocolResponse.ExpectedReceiveDataLength; i++)
                 {
-                    protocolResponse.Packet.RawPacket[i] = ReadByte(mem, (Configuration as MspBootloaderProtocolConfiguration).ChartToCharTimeout, DevCommErrorEnum.CantReadPacket);
+                    // With an empty prefix the first byte is read here, so it gets the first-char timeout.
+                    protocolResponse.Packet.RawPacket[i] = ReadByte(mem, (i == 0) ? (Configuration as MspBootloaderProtocolConfiguration).FirstCharToCharTimeout : (Configuration as MspBootloaderProtocolConfiguration).ChartToCharTimeout, DevCommErrorEnum.CantReadPacket);
                 }
             }
         }

@@ -122,9 +122,11 @@ namespace Melvitia.CommunicationLibrary.Protocols.RSLoggerProtocol
 					}
 					packet.CommandCode = ReadByte (mem, ((Configuration as RSLoggerProtocolConfiguration)).EraseDataMem2ndResponseFirstCharToCharTimeout, DevCommErrorEnum.Error_Timeout_During_Receive);
 					packet.Status = ReadByte (mem, ((Configuration as RSLoggerProtocolConfiguration)).EraseDataMem2ndResponseChartToCharTimeout, DevCommErrorEnum.Error_Timeout_During_Receive);
-					// The result is ignored here: an error status in the second reply still fails
-					// the status check below.
-					CheckCmdCodeAndStatusByte (packet, mem, (response as RSLoggerProtocolResponse).RequestCommandCode);
+					// An error status in the second reply has had its checksum read; the error itself
+					// is raised later by CheckDeviceResponsedError, as for the first reply.
+					if (CheckCmdCodeAndStatusByte (packet, mem, (response as RSLoggerProtocolResponse).RequestCommandCode)) {
+						return;
+					}
 					ReadAndVerifyCheckSum (packet, mem);
 					if (packet.Status != 0) {
 						throw DevCommException.Create (DevCommErrorEnum.Error_Unexpected_Response);
