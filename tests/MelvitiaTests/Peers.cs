@@ -34,28 +34,42 @@ namespace MelvitiaTests
 
         public int Requests;
 
+        private TcpClient client;
+
+        /// <summary>
+        /// Closes the connection of the present client, as a device that restarts does.
+        /// </summary>
+        public void DropClient() => client.Close();
+
         private void Serve()
         {
             try
             {
                 while (true)
                 {
-                    using (TcpClient client = listener.AcceptTcpClient())
+                    using (client = listener.AcceptTcpClient())
                     {
-                        var stream = client.GetStream();
-                        var received = new List<byte>();
-                        byte[] buffer = new byte[4096];
-                        int count;
-                        while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                        try
                         {
-                            received.AddRange(buffer.Take(count));
-                            byte[] reply = handler(received);
-                            if (reply != null)
+                            var stream = client.GetStream();
+                            var received = new List<byte>();
+                            byte[] buffer = new byte[4096];
+                            int count;
+                            while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
                             {
-                                Interlocked.Increment(ref Requests);
-                                received.Clear();
-                                stream.Write(reply, 0, reply.Length);
+                                received.AddRange(buffer.Take(count));
+                                byte[] reply = handler(received);
+                                if (reply != null)
+                                {
+                                    Interlocked.Increment(ref Requests);
+                                    received.Clear();
+                                    stream.Write(reply, 0, reply.Length);
+                                }
                             }
+                        }
+                        catch (Exception) when (!client.Connected)
+                        {
+                            // Dropped.
                         }
                     }
                 }

@@ -7,6 +7,7 @@ using Melvitia.CommunicationLibrary.PhysicalLayer;
 using Melvitia.CommunicationLibrary.Protocols;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.MultiloggerProtocol;
 using Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols.SgxSensorProtocol;
+using Melvitia.Exceptions.DevComm;
 using Melvitia.Types;
 
 namespace Melvitia.CommService.Logic.OperationThreads
@@ -99,7 +100,17 @@ namespace Melvitia.CommService.Logic.OperationThreads
                         device.Comm.Open();
                     }
 
-                    device.Protocol.Send(request, response);
+                    try
+                    {
+                        device.Protocol.Send(request, response);
+                    }
+                    catch (Exception ex) when (!(ex is DevCommException))
+                    {
+                        // The link itself failed (a device that restarted drops its connection):
+                        // closed, it is opened afresh by the next command.
+                        try { device.Comm.Close(); } catch (Exception) { }
+                        throw;
+                    }
                 };
 
                 if (cmd.TightlyCoupledHandler != null)

@@ -207,6 +207,22 @@ namespace MelvitiaTests.Logic
         }
 
         [Fact]
+        public void Ping_AfterDeviceDroppedLink_OpensItAfresh()
+        {
+            device = new ULoggerDevice(SerialNumber, null, null);
+            using (var peer = new TcpPeer(bytes => { var request = StandInListener.TakeRequest(bytes); return request == null ? null : device.Answer(request); }))
+            {
+                var dev = new DeviceIdent { DevType = DevType.uLogger, SerialNumber = SerialNumber, ConnIdent = new ConnectionIdentTCPIP { Address = "127.0.0.1", Port = peer.Port } };
+                Assert.False(Run(new ULoggerPingOpThread(1, table, dev), null).IsFailed);
+
+                peer.DropClient();
+                // This ping meets the dropped link and may fail; the next one runs on a new link.
+                Run(new ULoggerPingOpThread(2, table, dev), null);
+                Assert.False(Run(new ULoggerPingOpThread(3, table, dev), null).IsFailed);
+            }
+        }
+
+        [Fact]
         public void Op_WithSilentDevice_FailsWithTimeout()
         {
             using (var peer = new TcpPeer(bytes => null))
