@@ -249,7 +249,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols
 					using (MemoryStream memFirstPartOfPacket = new MemoryStream())
 					{
 						//Cobs encoded signs that encodes length of packet
-						memFirstPartOfPacket.WriteByte(58);
+						memFirstPartOfPacket.WriteByte(COBSCodec.FrameDetect);
 
 						// Reads encoded bytes 1 to 11, the twelve bytes GetDataLength needs to
 						// decode the length field.
@@ -333,7 +333,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols
 			// answering.
 			int timeoutReadByte = ((BeltevoProtocolWithPNConfiguration)Configuration).TimeoutFrameDetect;
 
-            if (ReadByte(mem, timeoutReadByte, DevCommErrorEnum.ReadTimeoutDuringSearchForFrameDetect) == 58)
+            if (ReadByte(mem, timeoutReadByte, DevCommErrorEnum.ReadTimeoutDuringSearchForFrameDetect) == COBSCodec.FrameDetect)
             {
                 return;
             }
@@ -345,7 +345,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.BeltevoProtocols
 			// each with the shorter TimeoutCharToChar.
 			while (i <= ((BeltevoProtocolWithPNConfiguration)Configuration).FrameDetectMaxIllegalChars)
 			{
-                if (ReadByte(mem, timeoutReadByte, DevCommErrorEnum.TimeoutSearchFrameDetect) == 58)
+                if (ReadByte(mem, timeoutReadByte, DevCommErrorEnum.TimeoutSearchFrameDetect) == COBSCodec.FrameDetect)
 				{
 					return;
 				}
