@@ -50,13 +50,13 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
             responseData = null;
             var cmd = createStartCommCmd();
             if (waitUntilCmdDoneWithSetErrorToOperation(cmd, setOpToDone)) { return true; }
-            byte[] data = ((BeltevoProtocolResponse)((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response)).Packet.Data;
+            byte[] data = ((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response).Packet.Data;
             byte unknown6 = 0x00;
             if (data.Length == 56)
             {
                 cmd = createCmd(19, new byte[] { 0x82, 0x00, 0x80, 0x00 }, new byte[] { 0x01 }, 256);
                 if (waitUntilCmdDoneWithSetErrorToOperation(cmd, setOpToDone)) { return true; }
-                unknown6 = ((BeltevoProtocolResponse)((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response)).Packet.Data[3];
+                unknown6 = ((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response).Packet.Data[3];
             }
             responseData = new ULoggerPingResponseData(data, unknown6);
             if (serialNumberEqualityCheckRequested && responseData.SerialNumber != serialNumberForEqualityCheck)
@@ -151,7 +151,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
                 commException = cmd.CommException;
                 return false;
             }
-            byte[] data = ((BeltevoProtocolResponse)((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response)).Packet.Data;
+            byte[] data = ((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response).Packet.Data;
             byte unknown6 = 0x00;
             if (data.Length == 56)
             {
@@ -162,7 +162,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
                     commException = cmd.CommException;
                     return false;
                 }
-                unknown6 = ((BeltevoProtocolResponse)((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response)).Packet.Data[3];
+                unknown6 = ((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response).Packet.Data[3];
             }
             pingResponseData = new ULoggerPingResponseData(data, unknown6);
             if (!pingResponseData.SecureCommRequested) { return true; }
@@ -242,7 +242,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
                 }
                 return false;
             }
-            loggedInUser = ((BeltevoProtocolResponse)((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response)).Packet.Data[0];
+            loggedInUser = ((ULoggerProtocol.ULoggerProtocolResponse)cmd.Response).Packet.Data[0];
             return true;
         }
 
