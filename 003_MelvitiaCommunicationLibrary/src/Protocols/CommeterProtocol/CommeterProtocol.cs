@@ -124,7 +124,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.CommeterProtocol
 
                 // Command 7 gets two replies. The first must carry a data byte of 21, and the
                 // second comes after the erase, with its own longer timeouts.
-                if ((response as CommeterProtocolResponse).RequestCommandCode == 7)
+                if (protocolResponse.RequestCommandCode == 7)
                 {
                     // This relies on command 7's reply having at least one data byte. Otherwise
                     // Data is null or still holds an old array.

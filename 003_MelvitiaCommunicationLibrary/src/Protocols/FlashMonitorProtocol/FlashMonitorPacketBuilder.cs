@@ -26,7 +26,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
             {
                 throw new ArgumentException("Illegal value of parameter packet");
             }
-            (packet as FlashMonitorRequestPacket).RawPacket = (packet as FlashMonitorRequestPacket).SendData;
+            packet.RawPacket = (packet as FlashMonitorRequestPacket).SendData;
             return PacketBuilderResultEnum.Ok;
         }
 

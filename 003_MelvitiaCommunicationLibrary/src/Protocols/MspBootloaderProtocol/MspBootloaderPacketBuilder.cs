@@ -21,7 +21,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.MspBootloaderProtocol
 			if ((packet == null) || (!(packet is MspBootloaderRequestPacket)))
 				throw new System.ArgumentException("Illegal value of parameter packet");
 
-			(packet as MspBootloaderRequestPacket).RawPacket = (packet as MspBootloaderRequestPacket).SendData;
+			packet.RawPacket = (packet as MspBootloaderRequestPacket).SendData;
 			return PacketBuilderResultEnum.Ok;
 		}
 	}
