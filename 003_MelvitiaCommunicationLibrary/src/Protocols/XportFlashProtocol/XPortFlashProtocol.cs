@@ -51,10 +51,10 @@ namespace Melvitia.CommunicationLibrary.Protocols.XportFlashProtocol
             {
                 throw new ArgumentException("response must be of XPortFlashProtocolResponse type");
             }
-            var responsePacket = (response as XPortFlashProtocolResponse);
-            XPortFlashResponsePacket packet = responsePacket.Packet;
+            var flashResponse = response as XPortFlashProtocolResponse;
+            XPortFlashResponsePacket packet = flashResponse.Packet;
             // A reset gets no reply, so nothing is read.
-            if (responsePacket.RequestJob == Job.RESET)
+            if (flashResponse.RequestJob == Job.RESET)
             {
                 return;
             }
@@ -69,15 +69,15 @@ namespace Melvitia.CommunicationLibrary.Protocols.XportFlashProtocol
                 // The reply header must match the reply mask with the area number in the low
                 // nibble of byte 3; any other byte throws.
                 byte[] expectedHeader = new byte[4];
-                switch (responsePacket.RequestJob)
+                switch (flashResponse.RequestJob)
                 {
                     case Job.READ:
                         Array.Copy(Consts.READ_HEADER_REPLY_MASK, expectedHeader, 4);
-                        expectedHeader[3] = (byte)((expectedHeader[3] & 0xf0) | AreaHelper.AreaToNumber(responsePacket.RequestArea));
+                        expectedHeader[3] = (byte)((expectedHeader[3] & 0xf0) | AreaHelper.AreaToNumber(flashResponse.RequestArea));
                         break;
                     case Job.WRITE:
                         Array.Copy(Consts.WRITE_HEADER_REPLY_MASK, expectedHeader, 4);
-                        expectedHeader[3] = (byte)((expectedHeader[3] & 0xf0) | AreaHelper.AreaToNumber(responsePacket.RequestArea));
+                        expectedHeader[3] = (byte)((expectedHeader[3] & 0xf0) | AreaHelper.AreaToNumber(flashResponse.RequestArea));
                         break;
                 }
                 if (!expectedHeader.SequenceEqual(packet.Header))
@@ -85,9 +85,9 @@ namespace Melvitia.CommunicationLibrary.Protocols.XportFlashProtocol
                     throw DevCommException.Create(DevCommErrorEnum.Error_Unexpected_Response);
                 }
                 // Only a read reply carries data: exactly the area length, with no trailer.
-                if (responsePacket.RequestJob == Job.READ)
+                if (flashResponse.RequestJob == Job.READ)
                 {
-                    int dataLen = Consts.AREA_LENS[responsePacket.RequestArea];
+                    int dataLen = Consts.AREA_LENS[flashResponse.RequestArea];
                     packet.Data = new byte[dataLen];
                     for (int i = 0; i < dataLen; i++)
                     {
