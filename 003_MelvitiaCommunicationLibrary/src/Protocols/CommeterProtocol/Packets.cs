@@ -65,7 +65,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.CommeterProtocol
             buffer.AppendLine(string.Format("Data: {0}",
                                   Data != null
                                       ? BitConverter.ToString(Data)
-                                      : "NULL")).ToString();
+                                      : "NULL"));
 
             return buffer.ToString();
         }

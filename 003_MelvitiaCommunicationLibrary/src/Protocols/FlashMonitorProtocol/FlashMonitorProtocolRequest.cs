@@ -44,7 +44,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
         public override string ToDebugString()
         {
             StringBuilder buffer = new StringBuilder("Packet:").AppendLine();
-            buffer.AppendLine(string.Format("ExpectedReceiveData: {0}", ExpectedReceiveDataPrefix != null ? BitConverter.ToString(ExpectedReceiveDataPrefix) : "NULL")).ToString();
+            buffer.AppendLine(string.Format("ExpectedReceiveData: {0}", ExpectedReceiveDataPrefix != null ? BitConverter.ToString(ExpectedReceiveDataPrefix) : "NULL"));
             this.Packet.ToDebugString().AppendWithIndent(buffer);
 
             return buffer.ToString();

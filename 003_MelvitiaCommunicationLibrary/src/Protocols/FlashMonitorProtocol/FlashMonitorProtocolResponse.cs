@@ -40,7 +40,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
         public override string ToDebugString()
         {
             StringBuilder buffer = new StringBuilder(base.ToDebugString());
-            buffer.AppendLine(string.Format("ExpectedReceiveData: {0}", ExpectedReceiveDataPrefix != null ? BitConverter.ToString(ExpectedReceiveDataPrefix) : "NULL")).ToString();
+            buffer.AppendLine(string.Format("ExpectedReceiveData: {0}", ExpectedReceiveDataPrefix != null ? BitConverter.ToString(ExpectedReceiveDataPrefix) : "NULL"));
             buffer.AppendLine("Packet:").AppendLine();
             this.Packet.ToDebugString().AppendWithIndent(buffer);
 

@@ -29,7 +29,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.FlashMonitorProtocol
             buffer.AppendLine(string.Format("SendData: {0}",
                                             SendData != null
                                                 ? BitConverter.ToString(SendData)
-                                                : "NULL")).ToString();
+                                                : "NULL"));
 
             return buffer.ToString();
         }

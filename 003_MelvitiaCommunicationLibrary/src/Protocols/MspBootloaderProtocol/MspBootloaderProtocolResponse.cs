@@ -41,7 +41,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.MspBootloaderProtocol
             // Starts from the base response text and then adds the expected prefix, shown as hex
             // with dashes, or NULL.
             StringBuilder buffer = new StringBuilder(base.ToDebugString());
-            buffer.AppendLine(string.Format("ExpectedReceiveData: {0}", ExpectedReceiveDataPrefix != null ? BitConverter.ToString(ExpectedReceiveDataPrefix) : "NULL")).ToString();
+            buffer.AppendLine(string.Format("ExpectedReceiveData: {0}", ExpectedReceiveDataPrefix != null ? BitConverter.ToString(ExpectedReceiveDataPrefix) : "NULL"));
             buffer.AppendLine("Packet:").AppendLine();
             this.Packet.ToDebugString().AppendWithIndent(buffer);
 

@@ -27,7 +27,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.MspBootloaderProtocol
         {
             StringBuilder buffer = new StringBuilder(base.ToDebugString()).AppendLine();
             // BitConverter gives hex pairs separated by dashes, for example 80-01.
-            buffer.AppendLine(string.Format("SendData: {0}", SendData != null ? BitConverter.ToString(SendData) : "NULL")).ToString();
+            buffer.AppendLine(string.Format("SendData: {0}", SendData != null ? BitConverter.ToString(SendData) : "NULL"));
 
             return buffer.ToString();
         }

@@ -21,7 +21,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.RSLoggerProtocol
 			
 			strB.AppendLine (string.Format ("CommandCode: {0}", CommandCode));
 			strB.AppendLine (string.Format ("Status: {0}", Status));
-			strB.AppendLine (string.Format ("Data: {0}", Data != null ? BitConverter.ToString (Data) : "NULL")).ToString ();
+			strB.AppendLine (string.Format ("Data: {0}", Data != null ? BitConverter.ToString (Data) : "NULL"));
 			
 			return strB.ToString ();
 		}

@@ -30,7 +30,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.XportFlashProtocol
             strB.AppendLine(string.Format("Area: {0}", Area));
             strB.AppendLine(string.Format("ResetAfterWrite: {0}", ResetAfterWriteRequested));
             strB.AppendLine(string.Format("Version: {0}", Version));
-            strB.AppendLine(string.Format("Data: {0}", Data != null ? BitConverter.ToString(Data) : "NULL")).ToString();
+            strB.AppendLine(string.Format("Data: {0}", Data != null ? BitConverter.ToString(Data) : "NULL"));
 
 			return strB.ToString ();
 		}

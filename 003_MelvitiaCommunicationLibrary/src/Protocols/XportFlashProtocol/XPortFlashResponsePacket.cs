@@ -25,7 +25,7 @@ namespace Melvitia.CommunicationLibrary.Protocols.XportFlashProtocol
 		{
 			StringBuilder strB = new StringBuilder (base.ToDebugString ()).AppendLine ();
 			
-			strB.AppendLine (string.Format ("Data: {0}", Data != null ? BitConverter.ToString (Data) : "NULL")).ToString ();
+			strB.AppendLine (string.Format ("Data: {0}", Data != null ? BitConverter.ToString (Data) : "NULL"));
 			
 			return strB.ToString ();
 		}
