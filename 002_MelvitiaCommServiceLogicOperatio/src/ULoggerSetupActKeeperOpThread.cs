@@ -13,7 +13,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
         }
 
         private const int SETUPACT_MODE_REFRESH_INTERVAL = 60 * 1000; // ms
-        private int lastRecordReadActiveRefreshTicks;
+        private int lastSetupActRefreshTicks;
 
         protected bool StartSetupActKeeping(SetupActEnum mode)
         {
@@ -30,7 +30,7 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
                     case SetupActEnum.GasFreely: pConf = 8 - 2; break;
                     default: throw new ArgumentException();
                 }
-                lastRecordReadActiveRefreshTicks = Environment.TickCount;
+                lastSetupActRefreshTicks = Environment.TickCount;
                 if (SetSetupAct(pConf, true))
                 {
                     return true;
@@ -52,9 +52,9 @@ namespace Melvitia.CommService.Logic.OperationThreads.ULogger
                 default: throw new InvalidOperationException();
             }
             {
-                if (SETUPACT_MODE_REFRESH_INTERVAL - CommunicationLibrary.PhysicalLayer.Communication.GetElapsedTime(Environment.TickCount, lastRecordReadActiveRefreshTicks) < 0)
+                if (SETUPACT_MODE_REFRESH_INTERVAL - CommunicationLibrary.PhysicalLayer.Communication.GetElapsedTime(Environment.TickCount, lastSetupActRefreshTicks) < 0)
                 {
-                    lastRecordReadActiveRefreshTicks = Environment.TickCount;
+                    lastSetupActRefreshTicks = Environment.TickCount;
                     if (SetSetupAct(pConf, false))
                     {
                         return true;
