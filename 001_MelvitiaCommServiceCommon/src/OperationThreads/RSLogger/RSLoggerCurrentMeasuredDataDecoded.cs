@@ -37,7 +37,7 @@ namespace Melvitia.CommService.Common.OperationThreads.RSLogger
         public RSLoggerChannelCurrentMeasuredDataDecoded(int aNumber, DateTime aValueDateTime,
             FloatAndStateCommon aActualValue, FloatAndStateCommon aMin,
             FloatAndStateCommon aMax)
-            : base(aNumber, aValueDateTime, (FloatAndState)aActualValue, (FloatAndState)aMin, (FloatAndState)aMax)
+            : base(aNumber, aValueDateTime, aActualValue, aMin, aMax)
         {
             IsAlarm = false;
         }
