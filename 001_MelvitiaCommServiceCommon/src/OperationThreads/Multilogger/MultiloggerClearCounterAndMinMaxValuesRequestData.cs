@@ -24,7 +24,7 @@ namespace Melvitia.CommService.Common.OperationThreads.Multilogger
             {
                 if (ClearMinMaxChannelsMask == null) throw new ArgumentNullException("ClearMinMaxChannelsMask");
                 // The mask must hold exactly 16 bits, one bit per channel.
-                if (ClearMinMaxChannelsMask.Length != 16) throw new ArgumentOutOfRangeException("ClearMinMaxChannelsMask.Length");
+                if (ClearMinMaxChannelsMask.Length != MultiloggerCurrentMeassuredDataDecoded.MULTILOGGER_MAX_CHANNELS) throw new ArgumentOutOfRangeException("ClearMinMaxChannelsMask.Length");
             }
         }
     }

@@ -27,7 +27,7 @@ namespace Melvitia.CommService.Common.OperationThreads.ULogger
                     throw new ArgumentNullException("ClearMinMaxChannelsMask");
                 }
 
-                if (ClearMinMaxChannelsMask.Length != 8)
+                if (ClearMinMaxChannelsMask.Length != ULoggerCurrentMeasuredDataDecoded.ULOGGER_MAX_CHANNELS)
                 {
                     throw new ArgumentOutOfRangeException("ClearMinMaxChannelsMask.Length");
                 }
