@@ -1,5 +1,5 @@
 // Stand-in for a ULogger device (no device exists here): it answers the ULogger commands that the
-// op threads of 002 send, from its own state.
+// op threads send, from its own state.
 using System;
 using System.Linq;
 using System.Security.Cryptography;
@@ -13,7 +13,7 @@ namespace DeviceStandIn
     /// <summary>
     /// A ULogger: a memory image it reads and erases, its serial number, its credentials and its
     /// setup mode, which later pings report. The values that the first commit does not pin are
-    /// chosen here and in 002 alike:
+    /// chosen here and in the op threads alike:
     /// - start comm is command 1 with no data (ULoggerOpThread.StartCommCmdCode);
     /// - the flash is 2 MiB at 0x8E000000 in sectors of 64 KiB, the configuration at 0x8E1C0000 and
     ///   the device info at 0x8E1B0000 (ULoggerReadConfigurationOpThread);
@@ -23,8 +23,8 @@ namespace DeviceStandIn
     ///   is 0x8A or 0x82, which the protocol repeats).
     /// - as an XPort module it answers the Ethernet search datagram {0x4E} with 0x4E and its serial
     ///   number in BCD (the service's DetectorService sends and reads the same).
-    /// Replies are framed as the packet builder of 003 frames them (its BuildPacket takes only the
-    /// PC's requests): sender 6, the request's packet number, CRC16, COBS.
+    /// Replies are framed as the communication library's packet builder frames them (its BuildPacket
+    /// takes only the PC's requests): sender 6, the request's packet number, CRC16, COBS.
     /// </summary>
     public class ULoggerDevice
     {
@@ -225,7 +225,7 @@ namespace DeviceStandIn
 
         /// <summary>
         /// User name (16 bytes) and the checksum of the first 8 bytes of the password's SHA1 with
-        /// the nonce, each nonce byte rotated left after each step, as the login of 002 computes it.
+        /// the nonce, each nonce byte rotated left after each step, as the login op thread computes it.
         /// </summary>
         private byte[] LoginCode()
         {
